@@ -27,9 +27,12 @@ namespace SimplDeploy.Tests
             Directory.Delete(root, true);
         }
 
+        /// <summary>
+        /// Creates the package's folder, so a stream can be written before the package runs.
+        /// </summary>
         private string Stream(string folder, string name)
         {
-            return Path.Combine(root, folder, Constants.SimplDeployPackageExe + name);
+            return Path.Combine(Directory.CreateDirectory(Path.Combine(root, folder)).FullName, Constants.SimplDeployPackageExe + name);
         }
 
         private string RunPackage(string folder, params string[] args)
@@ -92,7 +95,6 @@ namespace SimplDeploy.Tests
         [Fact]
         public void Install_AnyFailureEndsInAMessageAndExtractsNothing()
         {
-            Directory.CreateDirectory(Path.Combine(root, BracketedFolder));
             File.WriteAllLines(Stream(BracketedFolder, Constants.SimplDeployAlternateDataStream), new[] { "rootUrl=https://a.example/", "rootUrl=https://b.example/" });
 
             var output = RunPackage(BracketedFolder);
@@ -105,7 +107,6 @@ namespace SimplDeploy.Tests
         [Fact]
         public void RootUrl_ArgumentOverwritesTheStoredValue()
         {
-            Directory.CreateDirectory(Path.Combine(root, "package"));
             File.WriteAllText(Stream("package", Constants.SimplDeployAlternateDataStream), "rootUrl=https://old.example/");
 
             RunPackage("package", "/rootUrl=https://example.org/my app/");
@@ -124,7 +125,6 @@ namespace SimplDeploy.Tests
         [Fact]
         public void RootUrl_ComesFromTheBrowsersReferrerUrl()
         {
-            Directory.CreateDirectory(Path.Combine(root, "package"));
             File.WriteAllLines(Stream("package", Constants.ZoneIdentifierAlternateDataStream), new[] { "[ZoneTransfer]", "ZoneId=3", "ReferrerUrl=https://example.org/downloads/" });
 
             RunPackage("package");
@@ -135,7 +135,6 @@ namespace SimplDeploy.Tests
         [Fact]
         public void RootUrl_FallbackLeavesAStoredValue()
         {
-            Directory.CreateDirectory(Path.Combine(root, BracketedFolder));
             File.WriteAllText(Stream(BracketedFolder, Constants.SimplDeployAlternateDataStream), "rootUrl=https://old.example/");
 
             RunPackage(BracketedFolder);
