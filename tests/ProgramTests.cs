@@ -30,14 +30,19 @@ namespace SimplDeploy.Tests
         /// <summary>
         /// Creates the package's folder, so a stream can be written before the package runs.
         /// </summary>
+        private string PackageFolder(string folder)
+        {
+            return Directory.CreateDirectory(Path.Combine(root, folder)).FullName;
+        }
+
         private string Stream(string folder, string name)
         {
-            return Path.Combine(Directory.CreateDirectory(Path.Combine(root, folder)).FullName, Constants.SimplDeployPackageExe + name);
+            return Path.Combine(PackageFolder(folder), Constants.SimplDeployPackageExe + name);
         }
 
         private string RunPackage(string folder, params string[] args)
         {
-            var directory = Directory.CreateDirectory(Path.Combine(root, folder)).FullName;
+            var directory = PackageFolder(folder);
             foreach (var file in new[] { Constants.SimplDeployPackageExe, Constants.SimplDeployPackageExe + ".config", "libkernel32.so", "libuser32.so", "libshell32.so" })
             {
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(directory, file));
