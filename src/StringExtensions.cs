@@ -28,7 +28,7 @@ namespace SimplDeploy
         {
             if (!string.IsNullOrWhiteSpace(name))
             {
-                return Uri.UnescapeDataString(name).Replace('/', '!').Replace(':', '!').Replace('\\', '!').Replace('?', '@').Replace('"', '@').Replace('<', '@').Replace('>', '@').Replace('|', '@');
+                return Uri.UnescapeDataString(name).Replace('/', '!').Replace(':', '!').Replace('\\', '!').Replace('?', '@').Replace('*', '@').Replace('"', '@').Replace('<', '@').Replace('>', '@').Replace('|', '@');
             }
             return name;
         }
