@@ -192,16 +192,16 @@ namespace SimplDeploy
             return value != null;
         }
 
-        private static void WriteResourceToFile(string resourceName, string directory)
+        private static void WriteResourceToFile(string fileName, string directory)
         {
             // Resource names carry the project's root namespace "SimplDeploy" as prefix.
             // FileMode.Create overwrites an existing file.
-            var fileName = typeof(Program).Namespace + "." + resourceName;
-            var fullName = Path.Combine(directory, resourceName);
-            using (var input = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(fileName))
+            var resourceName = typeof(Program).Namespace + "." + fileName;
+            var fullName = Path.Combine(directory, fileName);
+            using (var input = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
             using (var output = new FileStream(fullName, FileMode.Create, FileAccess.Write))
             {
-                (input ?? throw new SimplDeployException("Embedded-Resource '" + fileName + "' not found.")).CopyTo(output);
+                (input ?? throw new SimplDeployException("Embedded-Resource '" + resourceName + "' not found.")).CopyTo(output);
             }
         }
     }
