@@ -55,12 +55,12 @@ namespace SimplDeploy
         /// </summary>
         private static readonly string[] ResourceFiles = new[]
         {
-            "simplDeploy-manifest.xml",
-            "simplDeploy.Core.dll",
-            "Microsoft.Win32.Registry.dll",
-            "System.Drawing.Common.dll",
-            "simplDeploy.Mayor.exe",
-            "simplDeploy.Mayor.exe.config"
+            Constants.SimplDeployManifestFileName,
+            Constants.SimplDeployCoreFileName,
+            Constants.MicrosoftWin32RegistryDll,
+            Constants.SystemDrawingCommonDll,
+            Constants.SimplDeployMayorExe,
+            Constants.SimplDeployMayorExeConfig
         };
 
         private static void ExtractAndRun(string[] args)
