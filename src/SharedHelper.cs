@@ -30,11 +30,11 @@ namespace SimplDeploy
             return !string.IsNullOrWhiteSpace(value);
         }
 
-        private static bool LineContainsParameter(string l, string parameterName)
+        private static bool LineContainsParameter(string line, string parameterName)
         {
             // Spaces are removed before comparing, so "rootUrl = x" matches. The comparison
             // ignores case using the current culture.
-            return l.Replace(" ", "").StartsWith(parameterName + "=", StringComparison.CurrentCultureIgnoreCase);
+            return line.Replace(" ", "").StartsWith(parameterName + "=", StringComparison.CurrentCultureIgnoreCase);
         }
 
         public static bool IsWellFormedUri(string uri, bool escapeFirst = false)
