@@ -151,8 +151,7 @@ namespace SimplDeploy
                     mode = FileMode.OpenOrCreate;
                 }
 
-                var fileHandle = CreateFile(path, access, share, IntPtr.Zero, mode, 0, IntPtr.Zero);
-                return fileHandle;
+                return CreateFile(path, access, share, IntPtr.Zero, mode, 0, IntPtr.Zero);
             }
         }
     }
